@@ -130,7 +130,7 @@ public class Transform : Component {
 	}
 	public Vector3 TransformDirection(Vector3 d) => parent ? parent.TransformDirection(localRotation * d) : localRotation * d;
 	public Vector3 TransformPoint(Vector3 p) => parent ? parent.TransformPoint(localPosition + localRotation * p) : localPosition + localRotation * p;
-	public Vector3 InverseTransformPoint(Vector3 p) => Quaternion.Inverse(localRotation) * ((parent ? parent.InverseTransformPoint(p) : p) - localPosition);
+	Vector3 InverseTransformPoint(Vector3 p) => Quaternion.Inverse(localRotation) * ((parent ? parent.InverseTransformPoint(p) : p) - localPosition);
 	public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
 }
 
