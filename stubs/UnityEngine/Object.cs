@@ -17,7 +17,8 @@ public class Object {
 
 	public static T[] FindObjectsOfType<T>() where T : Component => GameObject.all.SelectMany(g => g.components).OfType<T>().ToArray();
 
-	// Copies the GameObject with its components and children; a copied component starts again.
+	// Copies the GameObject with its components and children; a copied component starts again. Plain: a
+	// component's fields are copied as they are, so an array is shared with the original's.
 	public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
 		GameObject copy = Copy(original as GameObject ?? ((Component)original).gameObject, null);
 		copy.name += "(Clone)";
