@@ -84,7 +84,7 @@ Console.WriteLine($"  Restart: mission {m.mission_num}, marker {s.game.minimap_o
 Engine.Frame();
 Input.keys_up.Add(KeyCode.N);
 game_scene.Run(2);
-Console.WriteLine($"  N: money {s.player_sc.money}, saved {PlayerPrefs.GetInt("mission")}, {game_scene.Shots().Last().clip.name}, {game_scene.Drawn(m.label_1.text)}, Mission_1 active {s.Mission(1).gameObject.activeInHierarchy}");
+Console.WriteLine($"  N: money {s.player_sc.money}, saved {PlayerPrefs.GetInt("mission")}, {game_scene.Shots().Last().clip.name}, {game_scene.Drawn(m.label_1.text)}, Mission_1 active {s.Mission(1).gameObject.activeInHierarchy}, Mission_0's event_0 active {s.Mission(0).FindChild("event_0").gameObject.activeSelf}");
 game_scene.Run(260);
 Console.Write($"  after 5 s shown {m.label_1.gameObject.activeInHierarchy}");
 s.Enter(1, car_body.transform);

@@ -262,6 +262,10 @@ public class sc_missions : MonoBehaviour
 		// Minimap icons are cleared before ActivateMissions, because it adds the next mission's
 		// marker and that marker must survive.
 		game_sc.DeleteAllMinimapObject ();
+		// The finished mission's events are cleared before ActivateMissions moves mission_script to
+		// the next mission; before the first ActivateMissions there is no mission to clear.
+		if (mission_script)
+			mission_script.ClearEvents ();
 		ActivateMissions ();
 
 		if (!_skip && !_restart)
@@ -291,7 +295,6 @@ public class sc_missions : MonoBehaviour
 			}
 		}
 
-		mission_script.ClearEvents ();
 		// The list is cleared only after the loop, so every spawned object gets handled once.
 		objects.Clear ();
 		player.GetComponent<sc_man> ().team = 0;

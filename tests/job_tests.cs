@@ -215,7 +215,7 @@ public class job_tests{
 		Assert.Contains(("Mission complete", Color.green), GUI.drawn);
 		Assert.Equal(("Idle", true, true, false, 0), (bandit.doing, bandit.dellete, van.dellete, (bool)box, s.player.team));
 		Assert.DoesNotContain(van.place, p => p.man);
-		Assert.True(s.Mission(1).gameObject.activeInHierarchy);
+		Assert.Equal((true, false), (s.Mission(1).gameObject.activeInHierarchy, s.Mission(0).FindChild("event_0").gameObject.activeSelf));
 		Assert.Empty(m.objects);
 		game_scene.Run(250);
 		Assert.False(m.label_1.gameObject.activeInHierarchy);

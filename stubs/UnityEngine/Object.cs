@@ -72,6 +72,7 @@ public class GameObject : Object {
 
 	public static GameObject Find(string name) => all.Find(g => g.name == name && g.activeInHierarchy);
 	public void SetActive(bool value) => active = value;
+	public bool activeSelf => active;
 	public bool activeInHierarchy => active && (!transform.parent || transform.parent.gameObject.activeInHierarchy);
 	public T GetComponent<T>() where T : Component => components.OfType<T>().FirstOrDefault();
 	public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
