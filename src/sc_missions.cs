@@ -69,8 +69,8 @@ public class sc_missions : MonoBehaviour
 		}
 		
 		game_ob = GameObject.Find ("Game").transform;
-		game_sc = (sc_game)game_ob.GetComponent (typeof(sc_game));
-		player_sc = (sc_player)game_ob.GetComponent (typeof(sc_player));
+		game_sc = game_ob.GetComponent<sc_game> ();
+		player_sc = game_ob.GetComponent<sc_player> ();
 
 		weapon_type = new int[16];
 		weapon_type [0] = 40;
@@ -205,8 +205,8 @@ public class sc_missions : MonoBehaviour
 			// Only the child at mission_num stays active, and its marker appears only if its
 			// mission has events. Children must be named "Mission_" plus their index.
 			if (i == mission_num) {
-				mission_transform = transform.FindChild ("Mission_" + i).transform;
-				mission_script = (sc_mission)mission_transform.GetComponent (typeof(sc_mission));
+				mission_transform = transform.FindChild ("Mission_" + i);
+				mission_script = mission_transform.GetComponent<sc_mission> ();
 				mission_collider = mission_transform.FindChild ("collider");
 				mission_points = mission_transform.FindChild ("points");
 

@@ -98,7 +98,6 @@ public class Component : Object {
 	public Renderer renderer => GetComponent<Renderer>();
 	public AudioSource audio => GetComponent<AudioSource>();
 	public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
-	public Component GetComponent(Type type) => gameObject.GetComponent(type);
 }
 
 public class Behaviour : Component {
