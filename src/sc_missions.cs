@@ -5,11 +5,6 @@ using UnityEngine;
 [Serializable]
 public class sc_missions : MonoBehaviour
 {
-	public sc_missions ()
-	{
-		this.objects = new List<Transform>();
-	}
-
 	private Transform game_ob;
 	private sc_game game_sc;
 	private sc_player player_sc;
@@ -24,7 +19,7 @@ public class sc_missions : MonoBehaviour
 	public Button button_skip;
 	public Button button_restart;
 
-	public List<Transform> objects;
+	public List<Transform> objects = new List<Transform>();
 
 	public int mission_num;
 
