@@ -80,15 +80,11 @@ public class sc_car : MonoBehaviour{
 		km_h = speed*60*60/1000;
 		// Lowers the centre of mass further as steering and speed grow, to resist rollover; e.g.
 		// centr_mass 0.5, steer 1, speed 18 gives y = -(0.5+0.2+0.2) = -0.9.
-		float position = -(centr_mass+Mathf.Abs(vehicle_sc.steer/5)+speed/90);//Опускание центра масс
 			Vector3 centerOfMass = rigidbody.centerOfMass;
-			centerOfMass.y = position;
-			rigidbody.centerOfMass = centerOfMass;
+			centerOfMass.y = -(centr_mass+Mathf.Abs(vehicle_sc.steer/5)+speed/90);//Опускание центра масс
 			// The x of the centre of mass is reset to zero every frame so it stays on the car's
 			// axis.
-			int position2 =0;
-			centerOfMass = rigidbody.centerOfMass;
-			centerOfMass.x = position2;
+			centerOfMass.x = 0;
 			rigidbody.centerOfMass = centerOfMass;
 			
 			
@@ -244,8 +240,6 @@ public class sc_car : MonoBehaviour{
 			// back to reach the collider.
 			JointSpring spring = col.suspensionSpring;
 			spring.damper = suspensionDamper;
-			col.suspensionSpring = spring;
-			spring = col.suspensionSpring;
 			spring.spring = suspensionSpring;
 			col.suspensionSpring = spring;
 			
@@ -264,8 +258,6 @@ public class sc_car : MonoBehaviour{
 			
 			WheelFrictionCurve forwardFriction = col.forwardFriction;
 			forwardFriction.extremumValue = friction.forward_friction_extrem;
-			col.forwardFriction = forwardFriction;
-			forwardFriction = col.forwardFriction;
 			forwardFriction.asymptoteValue = friction.forward_friction_asymp;
 			col.forwardFriction = forwardFriction;
 			
@@ -273,15 +265,11 @@ public class sc_car : MonoBehaviour{
 			if(wh.front){
 				sidewaysFriction = col.sidewaysFriction;
 				sidewaysFriction.extremumValue = friction.front_sideways_friction_extrem;
-				col.sidewaysFriction = sidewaysFriction;
-				sidewaysFriction = col.sidewaysFriction;
 				sidewaysFriction.asymptoteValue = friction.front_sideways_friction_asymp;
 				col.sidewaysFriction = sidewaysFriction;
 			}else{
 				sidewaysFriction = col.sidewaysFriction;
 				sidewaysFriction.extremumValue = friction.back_sideways_friction_extrem;
-				col.sidewaysFriction = sidewaysFriction;
-				sidewaysFriction = col.sidewaysFriction;
 				sidewaysFriction.asymptoteValue = friction.back_sideways_friction_asymp;
 				col.sidewaysFriction = sidewaysFriction;
 			}
