@@ -278,14 +278,11 @@ public class sc_car : MonoBehaviour{
 		}
 	}
 	
-	/// <summary>
-	/// index is the brake torque applied to every wheel.
-	/// </summary>
-	public void StopVehicle (float index) {
+	public void StopVehicle (float _brake_torque) {
 		doing = "Stop";
 		vehicle_sc.throttle=0;
 		foreach(ClassWheel wl in wheel){
-			wl.collider.brakeTorque = index;
+			wl.collider.brakeTorque = _brake_torque;
 			wl.collider.motorTorque = 0;
 		}
 	}
@@ -336,12 +333,12 @@ public class sc_car : MonoBehaviour{
 	public void Hit(Collision _collision){
 		// Collisions with objects tagged "man", or whose root is, make no crash sound.
 		if(_collision.contacts.Length > 0 && _collision.transform.tag != "man" && _collision.transform.root.tag != "man"){
-			float index = _collision.relativeVelocity.magnitude;
-			if(index > 5){
+			float impact_speed = _collision.relativeVelocity.magnitude;
+			if(impact_speed > 5){
 				// Hits that land on a wheel collider make no crash sound; volume is 0.02 per m/s
 				// of impact.
 				if(_collision.contacts[0].thisCollider.GetType() != typeof(WheelCollider)){
-					AudioSource.PlayClipAtPoint(game_sc.sound_car_crush[Random.Range(0,game_sc.sound_car_crush.Length)], _collision.contacts[0].point, index*0.02f);
+					AudioSource.PlayClipAtPoint(game_sc.sound_car_crush[Random.Range(0,game_sc.sound_car_crush.Length)], _collision.contacts[0].point, impact_speed*0.02f);
 				}
 			}
 		}
@@ -359,7 +356,7 @@ public class sc_car : MonoBehaviour{
 
 
 [System.Serializable]
-public class WheelData1 {
+public class WheelData {
 	public Transform transform;
 	public GameObject go;
 	public WheelCollider col;
@@ -371,7 +368,7 @@ public class WheelData1 {
 	
 	public float curY;//Текущая позиция колеса
 	
-	public WheelData1 (){}
+	public WheelData (){}
 		
 	
 }
