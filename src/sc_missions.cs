@@ -228,16 +228,16 @@ public class sc_missions : MonoBehaviour
 	}
 
 	/// <summary>
-	/// _index means success. _skip advances the saved mission with no money, sound or message.
+	/// _skip advances the saved mission with no money, sound or message.
 	/// _restart keeps mission_num, so the same mission is set up again.
 	/// </summary>
-	public virtual void MissionComplate (bool _index, int _money, bool _skip, bool _restart)
+	public virtual void MissionComplate (bool _success, int _money, bool _skip, bool _restart)
 	{
 		if (_skip) {
 			mission_num++;
 			PlayerPrefs.SetInt ("mission", mission_num);
 		} else {
-			if (_index) {
+			if (_success) {
 				mission_num++;
 				if (_money > 0) {
 					player_sc.MoneyAdd (_money);
@@ -248,7 +248,7 @@ public class sc_missions : MonoBehaviour
 			} else {
                 if (!_restart)
                 {
-                    if (!_index && sound_mf)
+                    if (!_success && sound_mf)
                         AudioSource.PlayClipAtPoint(sound_mf, transform.position, 1);
                 }
 			}
@@ -264,7 +264,7 @@ public class sc_missions : MonoBehaviour
 		ActivateMissions ();
 
 		if (!_skip && !_restart)
-			MissionEnd (_index);
+			MissionEnd (_success);
 
 		timer = 0;
 		condition_0 = 0;
@@ -296,10 +296,10 @@ public class sc_missions : MonoBehaviour
 		label_timer.enabled = false;
 	}
 
-	public virtual void MissionEnd (bool _index)
+	public virtual void MissionEnd (bool _success)
 	{
 		label_1.gameObject.SetActive (true);
-		complete = _index;
+		complete = _success;
         misend_timer = 0;
 		mission_end = true;
 	}
