@@ -1,5 +1,6 @@
 // The engine's part: builds the scene that a Unity scene would hold, runs it frame by frame through the
-// stand-in's Engine.Frame, sends the touches the physics engine would send, and prints what each job did.
+// stand-in's Engine.Frame, sends the touches the physics engine would send, and prints what each job did,
+// each line headed by its number in ../shared/JOBS.md.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -15,17 +16,17 @@ WheelCollider front = car.wheel[0].collider, back = car.wheel[2].collider;
 Console.WriteLine($"1 wheels: {car.wheel.Length} colliders, radius {front.radius}, suspension {front.suspensionDistance} spring {front.suspensionSpring.spring} damper {front.suspensionSpring.damper}, sideways friction front {front.sidewaysFriction.extremumValue} back {back.sidewaysFriction.extremumValue}, gears {string.Join(" ", car.gear_speed_max)}");
 
 car.EngineStart();
-Console.Write($"2 engine: EngineStart plays {car.sound_engine.clip.name}");
+Console.Write($"4 engine: EngineStart plays {car.sound_engine.clip.name}");
 int frames = game_scene.Run(1000, () => v.engine_work);
 Console.WriteLine($", {frames} frames later {car.sound_engine.clip.name} loops {car.sound_engine.loop}, engine_work {v.engine_work}");
 car.EngineStop();
-Console.Write($"  EngineStop: engine_work {v.engine_work}, plays {car.sound_engine.clip.name}");
+Console.Write($"4 EngineStop: engine_work {v.engine_work}, plays {car.sound_engine.clip.name}");
 car.EngineWork();
 Console.WriteLine($"; EngineWork: engine_work {v.engine_work}, velocity {body.velocity}");
 
 void Drive(string what, float throttle, float speed, float rpm){
 	s.Drive(throttle, speed, rpm, 1);
-	Console.WriteLine($"3 {what}: torque front {front.motorTorque} back {back.motorTorque:0.0}, brake front {front.brakeTorque} back {back.brakeTorque}, throttle {v.throttle}, doing {car.doing}, back_speed {v.back_speed}");
+	Console.WriteLine($"2 {what}: torque front {front.motorTorque} back {back.motorTorque:0.0}, brake front {front.brakeTorque} back {back.brakeTorque}, throttle {v.throttle}, doing {car.doing}, back_speed {v.back_speed}");
 }
 Drive("throttle forward", 1, 0, 0);
 Drive("past limit_speed", 1, 40, 0);
@@ -47,55 +48,55 @@ Console.WriteLine($", lifted it hangs at local y {car.wheel[0]._transform.localP
 
 front.ground_hit = new WheelHit{ sidewaysSlip = 10 };
 Engine.Frame();
-Console.Write($"4 skid: slip 10 plays {car.audio_skid.isPlaying} at volume {car.audio_skid.volume}");
+Console.Write($"5 skid: slip 10 plays {car.audio_skid.isPlaying} at volume {car.audio_skid.volume}");
 front.ground_hit = new WheelHit();
 Console.WriteLine($", slip 0 stops after {game_scene.Run(1000, () => !car.audio_skid.isPlaying)} frames");
 
 Collider car_body = game_scene.Body(car);
 car.OnCollisionEnter(game_scene.Hit(new GameObject("wall").transform, car_body, 20));
 AudioSource shot = game_scene.Shots().Last();
-Console.Write($"5 crash with a wall: {shot.clip.name} at volume {shot.volume:0.##}");
+Console.Write($"6 crash with a wall: {shot.clip.name} at volume {shot.volume:0.##}");
 car.OnCollisionEnter(game_scene.Hit(s.walker.transform, car_body, 20));
 Console.Write($"; with a person: {game_scene.Shots().Length - 1} more sounds");
 s.cop_car.OnCollisionEnter(game_scene.Hit(car_body.transform, game_scene.Body(s.cop_car), 15));
 Console.WriteLine($"; police car rams the player's car: player in danger {s.player.danger}");
 
 car.StopVehicle(500);
-Console.WriteLine($"6 StopVehicle(500): brake {front.brakeTorque} {back.brakeTorque}, throttle {v.throttle}, doing {car.doing}");
+Console.WriteLine($"7 StopVehicle(500): brake {front.brakeTorque} {back.brakeTorque}, throttle {v.throttle}, doing {car.doing}");
 
 sc_missions m = s.missions;
-Console.WriteLine($"7 missions: saved number {m.mission_num}, marker in the first frame: {markers_at_start}, one second later: {s.game.minimap_objects.Count}, Mission_0 active {s.Mission(0).gameObject.activeInHierarchy}, Mission_1 active {s.Mission(1).gameObject.activeInHierarchy}");
+Console.WriteLine($"8 missions: saved number {m.mission_num}, marker in the first frame: {markers_at_start}, one second later: {s.game.minimap_objects.Count}, Mission_0 active {s.Mission(0).gameObject.activeInHierarchy}, Mission_1 active {s.Mission(1).gameObject.activeInHierarchy}");
 s.Enter(0, s.walker.transform);
-Console.Write($"  someone else enters: event 0 running {s.Event(0)}, Skip shown {m.button_skip.enabled}");
+Console.Write($"9 someone else enters: event 0 running {s.Event(0)}, Skip shown {m.button_skip.enabled}");
 s.Enter(0, car_body.transform);
 Console.WriteLine($"; the player drives in: event 0 running {s.Event(0)}, Skip {m.button_skip.enabled} Restart {m.button_restart.enabled}, marker {s.game.minimap_objects.Count}");
 sc_man bandit = m.CreateObject(s.bandit, new Vector3(5, 0, 5), new Vector3(0, 90, 0), 1).GetComponent<sc_man>();
 sc_vehicle van = m.CreateObject(s.van, new Vector3(5, 0, 8), new Vector3(), 0).GetComponent<sc_vehicle>();
 Transform box = m.CreateObject(s.box, new Vector3(8, 0, 8), new Vector3(), 0);
 game_scene.Sit(bandit, van);
-Console.WriteLine($"  CreateObject: bandit at {bandit.transform.position} with an icon, van and box without: icons {s.game.minimap_objects.Count}, tracked {m.objects.Count}");
+Console.WriteLine($"13 CreateObject: bandit at {bandit.transform.position} with an icon, van and box without: icons {s.game.minimap_objects.Count}, tracked {m.objects.Count}");
 m.DrawHelp(new string[]{ "Find the van", "Найди фургон" });
 Engine.Frame();
-Console.Write($"  DrawHelp: {game_scene.Drawn(m.label_0.text)}");
+Console.Write($"14 DrawHelp: {game_scene.Drawn(m.label_0.text)}");
 game_scene.Run(260);
 Console.WriteLine($", after 5 s shown {m.label_0.gameObject.activeInHierarchy}");
 s.Press(m.button_restart);
-Console.WriteLine($"  Restart: mission {m.mission_num}, marker {s.game.minimap_objects.Count}; bandit doing {bandit.doing} dellete {bandit.dellete}, van dellete {van.dellete}, box exists {(bool)box}");
+Console.WriteLine($"10 Restart: mission {m.mission_num}, marker {s.game.minimap_objects.Count}; bandit doing {bandit.doing} dellete {bandit.dellete}, van dellete {van.dellete}, box exists {(bool)box}");
 Engine.Frame();
 Input.keys_up.Add(KeyCode.N);
 game_scene.Run(2);
-Console.WriteLine($"  N: money {s.player_sc.money}, saved {PlayerPrefs.GetInt("mission")}, {game_scene.Shots().Last().clip.name}, {game_scene.Drawn(m.label_1.text)}, Mission_1 active {s.Mission(1).gameObject.activeInHierarchy}, Mission_0's event_0 active {s.Mission(0).FindChild("event_0").gameObject.activeSelf}");
+Console.WriteLine($"12 N: money {s.player_sc.money}, saved {PlayerPrefs.GetInt("mission")}, {game_scene.Shots().Last().clip.name}, {game_scene.Drawn(m.label_1.text)}, Mission_1 active {s.Mission(1).gameObject.activeInHierarchy}, Mission_0's event_0 active {s.Mission(0).FindChild("event_0").gameObject.activeSelf}");
 game_scene.Run(260);
-Console.Write($"  after 5 s shown {m.label_1.gameObject.activeInHierarchy}");
+Console.Write($"11 after 5 s shown {m.label_1.gameObject.activeInHierarchy}");
 s.Enter(1, car_body.transform);
 Input.keys_up.Add(KeyCode.M);
 game_scene.Run(2);
 Console.WriteLine($"; M: mission {m.mission_num}, {game_scene.Shots().Last().clip.name}, {game_scene.Drawn(m.label_1.text)}");
 Engine.Frame();
 s.Press(m.button_skip);
-Console.WriteLine($"  Skip: mission {m.mission_num}, saved {PlayerPrefs.GetInt("mission")}, money {s.player_sc.money}");
+Console.WriteLine($"10 Skip: mission {m.mission_num}, saved {PlayerPrefs.GetInt("mission")}, money {s.player_sc.money}");
 m.DrawText(new Vector2(10, 10), "Money", new GUIStyle());
-Console.WriteLine($"  DrawText: {string.Join(", ", GUI.drawn.TakeLast(2))}");
+Console.WriteLine($"14 DrawText: {string.Join(", ", GUI.drawn.TakeLast(2))}");
 
 // What a Unity scene of the game would hold, built in code.
 public class game_scene{
